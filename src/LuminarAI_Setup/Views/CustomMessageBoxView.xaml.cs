@@ -1,0 +1,22 @@
+using Installer.Interfaces.Views;
+using System.Windows;
+using System.Windows.Input;
+
+namespace LuminarAI_Setup.Views
+{
+    public partial class CustomMessageBoxView : ICustomMessageBoxView
+    {
+        public CustomMessageBoxView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// The window has no system title bar, so a left press anywhere lets the user drag it.
+        /// </summary>
+        private void OnMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            DragMove();
+        }
+    }
+}
