@@ -32,7 +32,12 @@ namespace Costura
             assemblyNames.Add("costura", "costura.costura.dll.compressed");
             assemblyNames.Add("installer", "costura.installer.dll.compressed");
             symbolNames.Add("installer", "costura.installer.pdb.compressed");
+            assemblyNames.Add("system.buffers", "costura.system.buffers.dll.compressed");
+            assemblyNames.Add("system.memory", "costura.system.memory.dll.compressed");
+            assemblyNames.Add("system.numerics.vectors", "costura.system.numerics.vectors.dll.compressed");
+            assemblyNames.Add("system.resources.extensions", "costura.system.resources.extensions.dll.compressed");
             assemblyNames.Add("system.runtime.compilerservices.unsafe", "costura.system.runtime.compilerservices.unsafe.dll.compressed");
+            assemblyNames.Add("system.threading.tasks.extensions", "costura.system.threading.tasks.extensions.dll.compressed");
             assemblyNames.Add("unity.abstractions", "costura.unity.abstractions.dll.compressed");
             symbolNames.Add("unity.abstractions", "costura.unity.abstractions.pdb.compressed");
             assemblyNames.Add("unity.container", "costura.unity.container.dll.compressed");
@@ -174,6 +179,7 @@ namespace Costura
         static int isAttached;
 #endif
 
+        [System.Runtime.CompilerServices.ModuleInitializer]
         public static void Attach()
         {
             if (Interlocked.Exchange(ref isAttached, 1) == 1)

@@ -15,6 +15,9 @@ namespace LuminarAI_Setup.Views
         public LicenseView()
         {
             InitializeComponent();
+            HeaderTextBlock.Text = "License agreement".Translate();
+            DeclineButton.Content = "Decline".Translate();
+            AcceptButton.Content = "Accept".Translate();
         }
 
     }

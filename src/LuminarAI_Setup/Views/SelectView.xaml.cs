@@ -14,6 +14,9 @@ namespace LuminarAI_Setup.Views
         public SelectView()
         {
             InitializeComponent();
+            DestinationTextBlock.Text = "Destination folder".Translate();
+            ChangeLocationButton.Content = "Change".Translate();
+            InstallButton.Content = "Install".Translate();
         }
     }
 }

@@ -1,0 +1,7 @@
+namespace Installer.Enums
+{
+    public enum BundleIdEnum
+    {
+        LuminarAI
+    }
+}

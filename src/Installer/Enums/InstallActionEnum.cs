@@ -1,0 +1,8 @@
+namespace Installer.Enums
+{
+    public enum InstallActionEnum
+    {
+        Install,
+        Uninstall
+    }
+}

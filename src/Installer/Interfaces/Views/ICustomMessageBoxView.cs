@@ -1,0 +1,9 @@
+namespace Installer.Interfaces.Views
+{
+    public interface ICustomMessageBoxView
+    {
+        object DataContext { get; set; }
+
+        bool? ShowDialog();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Installer.Interfaces.Views
+{
+    public interface IMainView
+    {
+        void Show();
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Installer.Plugins
+{
+    [Flags]
+    public enum PluginEnum
+    {
+        Photoshop = 1,
+        Lightroom = 2
+    }
+}
