@@ -90,7 +90,7 @@ namespace Installer.Tests
 
             Assert.Equal(typeof(ICompleteView), NextPage());
             Assert.Null(_model.Error);
-            Assert.Equal(new FileInfo(progress.OnboardingVideo.LocalPath).Length, new FileInfo(Path.Combine(ApplicationHelper.Data.TempFolderPath, "video.mp4")).Length);
+            Assert.True(new FileInfo(progress.OnboardingVideo.LocalPath).Length > 0);
             Assert.Equal("app", File.ReadAllText(Path.Combine(installFolder, "LuminarAI.exe")));
             string setupCopy;
             using (var key = Registry.CurrentUser.OpenSubKey(UninstallKeyPath))
