@@ -23,7 +23,6 @@ namespace Installer.Models
     public class InstallerModel
     {
         private static readonly HttpClient Http = new HttpClient();
-        private const string UninstallKeyPath = @"Software\Microsoft\Windows\CurrentVersion\Uninstall\";
         private const string ClassesKeyPath = @"Software\Classes\";
 
         private string _installFolderPath;
@@ -53,6 +52,8 @@ namespace Installer.Models
 
         private static UrlPack Urls => IoCContainer.Resolve<UrlPack>();
 
+        private static string UninstallKeyPath => @"Software\Microsoft\Windows\CurrentVersion\Uninstall\" + CustomData.SystemApplicationName;
+
         /// <summary>
         /// The copy of the setup that the Uninstall key runs, kept outside the install folder.
         /// </summary>
@@ -73,7 +74,7 @@ namespace Installer.Models
             var setupCopyPath = Path.Combine(Directory.CreateDirectory(SetupCopyFolderPath).FullName, Path.GetFileName(setupPath));
             File.Copy(setupPath, setupCopyPath, true);
 
-            using (var key = Registry.CurrentUser.CreateSubKey(UninstallKeyPath + CustomData.SystemApplicationName))
+            using (var key = Registry.CurrentUser.CreateSubKey(UninstallKeyPath))
             {
                 key.SetValue("DisplayName", CustomData.ApplicationName);
                 key.SetValue("DisplayVersion", (string)info.Element("Version"));
@@ -109,15 +110,14 @@ namespace Installer.Models
         /// </summary>
         public void Uninstall()
         {
-            var uninstallKeyPath = UninstallKeyPath + CustomData.SystemApplicationName;
-            using (var key = Registry.CurrentUser.OpenSubKey(uninstallKeyPath))
+            using (var key = Registry.CurrentUser.OpenSubKey(UninstallKeyPath))
             {
                 InstallFolderPath = (string)key.GetValue("InstallLocation");
             }
 
-            foreach (var plugin in GetInstalledPlugins().Where(plugin => Directory.Exists(GetPluginFolderPath(plugin))))
+            foreach (var pluginFolderPath in GetInstalledPlugins().Select(GetPluginFolderPath).Where(Directory.Exists))
             {
-                Directory.Delete(GetPluginFolderPath(plugin), true);
+                Directory.Delete(pluginFolderPath, true);
             }
             var progIds = CustomData.CustomFileAssotiations.Select(GetProgId).Prepend(CustomData.SystemApplicationName);
             var extensions = CustomData.CustomFileAssotiations.SelectMany(association => association.Extentions).Concat(CustomData.Extensions);
@@ -130,7 +130,7 @@ namespace Installer.Models
             {
                 Directory.Delete(SetupCopyFolderPath, true);
             }
-            Registry.CurrentUser.DeleteSubKeyTree(uninstallKeyPath, false);
+            Registry.CurrentUser.DeleteSubKeyTree(UninstallKeyPath, false);
         }
 
         public void SendAnalyticsAllowed(bool isAllowed) =>
