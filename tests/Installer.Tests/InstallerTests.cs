@@ -51,6 +51,7 @@ namespace Installer.Tests
                 ioCModel.GetMethod(register, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { _container });
             }
             var urls = _container.Resolve<UrlPack>();
+            Assert.StartsWith("https://", urls.Installer.AppInstallInfo);
             urls.Installer.AppInstallInfo = Local(urls.Installer.AppInstallInfo);
             urls.Analytics.EmailEvent = Local(urls.Analytics.EmailEvent);
             urls.Analytics.InstallerEvents = Local(urls.Analytics.InstallerEvents);

@@ -74,8 +74,8 @@ namespace LuminarAI_Setup.Models
             {
                 Installer = new UrlPack.UrlInstaller
                 {
-                    AppInstallInfo = "http://luminaraiwin.evderia.example/",
-                    AppInstallInfoLocal = "http://192.168.2.222:81/Win_Luminar_AI/LuminarAI/AppInstallInfo.xml"
+                    AppInstallInfo = "https://luminaraiwin.evderia.example/",
+                    AppInstallInfoLocal = "https://192.168.2.222:81/Win_Luminar_AI/LuminarAI/AppInstallInfo.xml"
                 },
 
                 Analytics = new UrlPack.UrlAnalytics
