@@ -33,11 +33,9 @@ namespace LuminarAI_Setup.Models
 
         private static void RegisterInstallerData(IUnityContainer container)
         {
-            // Always false here, so IsEmail is false.
-            var isSilentMode = false;
             var settingsData = new InstallerSettingsDataModel
             {
-                IsEmail = isSilentMode,
+                IsEmail = false,
                 IsPlugin = true
             };
             // Registered as an instance, so every Resolve returns this same object.
@@ -100,8 +98,7 @@ namespace LuminarAI_Setup.Models
         {
             var settingsData = container.Resolve<InstallerSettingsDataModel>();
             // The translator is set up before any view below is created.
-            Translator translator = Translator.Instance;
-            translator.InitTranslateConverter();
+            Translator.Instance.InitTranslateConverter();
 
             // One InstallerModel is shared by every view model, so all pages work on the same
             // state.
