@@ -16,11 +16,6 @@ namespace LuminarAI_Setup.Models
 {
     internal static class IoCModel
     {
-        /// <summary>
-        /// Order matters: RegisterUrls and RegisterViews resolve InstallerSettingsDataModel. Unity
-        /// would build a fresh default instance for that concrete type if it were not registered
-        /// first.
-        /// </summary>
         internal static IUnityContainer GetIoCContainer()
         {
             var container = new UnityContainer();
@@ -66,7 +61,6 @@ namespace LuminarAI_Setup.Models
 
         private static void RegisterUrls(IUnityContainer container)
         {
-            var settingsData = container.Resolve<InstallerSettingsDataModel>();
             var urlEvderiaLink = "evderia.example";
             var urlPack = new UrlPack
             {
@@ -96,7 +90,6 @@ namespace LuminarAI_Setup.Models
 
         private static void RegisterViews(IUnityContainer container)
         {
-            var settingsData = container.Resolve<InstallerSettingsDataModel>();
             // The translator is set up before any view below is created.
             Translator.Instance.InitTranslateConverter();
 
