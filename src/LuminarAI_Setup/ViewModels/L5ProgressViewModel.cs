@@ -28,18 +28,18 @@ namespace LuminarAI_Setup.ViewModels
         private void InitVideo()
         {
 
-            string pathToAds = Path.Combine(ApplicationHelper.Data.TempFolderPath, videoFileName);
-            _uriVideo = new Uri(pathToAds);
+            string videoPath = Path.Combine(ApplicationHelper.Data.TempFolderPath, videoFileName);
+            _uriVideo = new Uri(videoPath);
 
-            if (File.Exists(pathToAds))
+            if (File.Exists(videoPath))
             {
-                File.Delete(pathToAds);
+                File.Delete(videoPath);
             }
 
            
             // Each call rewrites TempFolderPath\video.mp4 from the embedded resource. Delete and
             // WriteAllBytes throw if the file is held open.
-            File.WriteAllBytes(pathToAds, Resources.screencastwin);
+            File.WriteAllBytes(videoPath, Resources.screencastwin);
         }
     }
 }
